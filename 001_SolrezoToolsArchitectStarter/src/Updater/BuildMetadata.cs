@@ -38,6 +38,21 @@ namespace Solrezo.Tools.ArchitectStarter.Updater
     /// </summary>
     internal const string Version = "1.3.2";
 
+    /// <summary>
+    /// Basisadresse des Servers für Versionskatalog und Updates
+    /// </summary>
+    internal const string DefaultServerUrl = "https://www.solrezo.com/architectstarter";
+
+    /// <summary>
+    /// Die Basisadresse, die die Umgebungsvariable IXNONOR_SERVER_URL überschreibt
+    /// </summary>
+    internal static string ServerUrl => (Environment.GetEnvironmentVariable("IXNONOR_SERVER_URL") ?? DefaultServerUrl).TrimEnd('/');
+
+    /// <summary>
+    /// Die Adresse des Versionskatalogs
+    /// </summary>
+    internal static string MetaDataUrl => ServerUrl + "/architectstartermetadata.xml";
+
   }
 
 }

@@ -66,7 +66,7 @@ static class AccountHelper
 
     // Passwords are stored only in stored mode and only when one was given; ask-every-time
     // accounts keep nothing.
-    if (account.PasswordMode == PasswordMode.Stored && password != null)
+    if (account.PasswordMode == PasswordMode.Store && password != null)
     {
       StorePassword(account.Uuid, username, password);
     }

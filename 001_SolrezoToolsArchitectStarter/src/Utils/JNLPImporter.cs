@@ -116,7 +116,7 @@ internal class JNLPImporter
         // with prompt mode, and finally creates a new account.
         if (!string.IsNullOrEmpty(username))
         {
-            var passwordMode = password is null ? PasswordMode.NoPassword : PasswordMode.StorePassword;
+            var passwordMode = password is null ? PasswordMode.AskEveryTime : PasswordMode.Store;
             account = AccountHelper.Find(username, password, passwordMode);
             // Not found an account with username / password, let's now try without given password
             if (account == null && password is not null)

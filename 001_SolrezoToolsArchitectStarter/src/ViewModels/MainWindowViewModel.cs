@@ -28,12 +28,15 @@ namespace Solrezo.Tools.ArchitectStarter.ViewModels
         private Favorite selectedFavorite;
 
         [ObservableProperty]
+        [NotifyCanExecuteChangedFor(nameof(DeleteFavoriteCommand))]
         private bool deleteFavoriteEnabled = false;
 
         [ObservableProperty]
+        [NotifyCanExecuteChangedFor(nameof(SetAsDefaultFavoriteCommand))]
         private bool setAsDefaultFavoriteEnabled = false;
 
         [ObservableProperty]
+        [NotifyCanExecuteChangedFor(nameof(CreateShortcutFavoriteCommand))]
         private bool createShortcutFavoriteEnabled = false;
 
         [ObservableProperty]
@@ -122,8 +125,9 @@ namespace Solrezo.Tools.ArchitectStarter.ViewModels
             // the default.
             foreach (Favorite fav in favorites) if (fav.Default) fav.Default = false;
             SelectedFavorite.Default = true;
-            // This change is not saved here; it is written out with the next save of the
-            // favorites.
+            // The menu of the new default follows: it can no longer be deleted.
+            OnSelectedFavoriteChanged(SelectedFavorite);
+            ArchitectStarterApplication.Current.SaveFavorites(this);
             FavoritesCollectionView.Refresh();
         }
 
@@ -175,8 +179,11 @@ namespace Solrezo.Tools.ArchitectStarter.ViewModels
             newFavorite.Name = newName;
 
             bool save = await UpdateFavorite(newFavorite);
-            // Unlike AddFavorite, the clone is added without calling SaveFavorites.
-            if (save) Favorites.Add(newFavorite);
+            if (save)
+            {
+                Favorites.Add(newFavorite);
+                ArchitectStarterApplication.Current.SaveFavorites(this);
+            }
 
             FavoritesCollectionView.Refresh();
         }

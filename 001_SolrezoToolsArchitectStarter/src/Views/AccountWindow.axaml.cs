@@ -1,6 +1,5 @@
 using Avalonia.Controls;
 using Avalonia.Input;
-using Solrezo.Tools.ArchitectStarter.Extensions;
 using Solrezo.Tools.ArchitectStarter.Models;
 
 namespace Solrezo.Tools.ArchitectStarter.Views;

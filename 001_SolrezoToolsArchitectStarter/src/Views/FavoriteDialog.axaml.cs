@@ -1,7 +1,6 @@
 using System.Runtime.CompilerServices;
 using Avalonia.Controls;
 using Solrezo.Tools.ArchitectStarter.MetaData.Models;
-using Solrezo.Tools.ArchitectStarter.Services.ArchitectVersion.Models;
 
 namespace Solrezo.Tools.ArchitectStarter.Views {
     /// <summary>

@@ -10,13 +10,11 @@ using Avalonia;
 using Avalonia.Input;
 using Avalonia.Interactivity;
 using Avalonia.Platform.Storage;
-using Solrezo.Tools.ArchitectStarter.Converter;
 using Solrezo.Tools.ArchitectStarter.ViewModels;
 using Avalonia.VisualTree;
 using Avalonia.Controls.Shapes;
 using Avalonia.Media;
 using Avalonia.Data;
-using Solrezo.Tools.ArchitectStarter.Services;
 using Avalonia.Layout;
 
 namespace Solrezo.Tools.ArchitectStarter.Views

@@ -1,6 +1,7 @@
 using Avalonia.Controls;
 using Avalonia.Threading;
 using System.Timers;
+using Timer = System.Timers.Timer;
 
 namespace Solrezo.Tools.ArchitectStarter.Views
 {
