@@ -21,7 +21,7 @@ namespace Solrezo.Tools.ArchitectStarter.OS
     /// Gets the encrypted password that is stored on the local device of the computer for the accound Id and the Windows user.
     /// </summary>
     /// <param name="accountId">The account id of the account to search the password</param>
-    /// <returns>Returns the encrypted password. If no password is found, the method will throw an exception</returns>
+    /// <returns>Returns the encrypted password. If no password is found, null is returned</returns>
     string GetPassword(Guid accountId);
 
     /// <summary>

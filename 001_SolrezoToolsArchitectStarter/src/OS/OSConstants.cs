@@ -1,5 +1,3 @@
-using System.Runtime.InteropServices;
-
 namespace Solrezo.Tools.ArchitectStarter.OS;
 
 /// <summary>
@@ -10,9 +8,10 @@ public class OSConstants : SharedOSConstants<OSConstants>
     public override string ArchiveExtension => ".zip";
 
     /// <summary>
-    /// The folder of this platform's appcasts, e.g. linux-x64.
+    /// The folder of this platform's appcasts: linux-x64, or linux-x86 on a 32-bit system, as the
+    /// Java runtimes are chosen.
     /// </summary>
-    public override string AppCastDirectory => "linux-" + RuntimeInformation.OSArchitecture.ToString().ToLowerInvariant();
+    public override string AppCastDirectory => Environment.Is64BitOperatingSystem ? "linux-x64" : "linux-x86";
 
     /// <summary>
     /// Passwords go to the Secret Service through secret-tool, so they can be stored only where it

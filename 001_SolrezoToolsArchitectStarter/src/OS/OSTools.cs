@@ -20,8 +20,7 @@ internal class OSTools : IOSTools
 
     public string GetPassword(Guid accountId)
     {
-        return SecretTool(null, "lookup", Attribute, accountId.ToString())
-            ?? throw new KeyNotFoundException($"No password stored for account {accountId}");
+        return SecretTool(null, "lookup", Attribute, accountId.ToString());
     }
 
     public bool DeletePassword(Guid accountId)

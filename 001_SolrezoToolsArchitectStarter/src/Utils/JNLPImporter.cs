@@ -103,6 +103,7 @@ internal class JNLPImporter
 
         var favorite = new Favorite
         {
+            Uuid = Guid.NewGuid(),
             Name = Path.GetFileNameWithoutExtension(file),
             DebugMode = debugEnabled,
             Generator = generator,

@@ -277,7 +277,6 @@ namespace Solrezo.Tools.ArchitectStarter.ViewModels
         {
             if (fileNames == null) return;
             // The local name hides the favorites field; the adds below go to this.Favorites.
-            // Imported favorites are not saved here.
             var favorites = JNLPImporter.Import(fileNames);
             if (favorites == null || !favorites.Any()) return;
 
@@ -287,6 +286,7 @@ namespace Solrezo.Tools.ArchitectStarter.ViewModels
                 {
                     this.Favorites.Add(fav);
                 }
+                ArchitectStarterApplication.Current.SaveFavorites(this);
                 FavoritesCollectionView.Refresh();
             });
         }

@@ -12,7 +12,7 @@ public partial class AccountWindow : SavableValidatedEscapedClosableWindow
     }
     
     /// <summary>
-    /// Clears the literal text "unchanged" on focus so the user types a new password instead of
+    /// Clears the placeholder "(unchanged)" on focus so the user types a new password instead of
     /// appending to it. Any other text is left as is.
     /// </summary>
     protected void PasswordGotFocus(object sender, GotFocusEventArgs e)
@@ -20,7 +20,7 @@ public partial class AccountWindow : SavableValidatedEscapedClosableWindow
         var ctrl = e.Source as TextBox;
         if (ctrl is not null)
         {
-            if (ctrl.Text is "unchanged")
+            if (ctrl.Text is "(unchanged)")
             {
                 ctrl.Text = null;
                 e.Handled = true;
