@@ -57,7 +57,8 @@ public partial class Favorite : ObservableObject
             show = MetaDataHelper.GetApplicationServerForFilter(ApplicationServer)?.Alias == applicationServerFilter;
 
         if (show && !string.IsNullOrEmpty(versionFilter))
-            show = MetaDataHelper.GetArchitectVersionToStart(ArchitectVersion)?.Version == versionFilter;
+            // A version that is no longer available can't be started, so it matches no filter.
+            show = !ArchitectVersion.IsDummy && MetaDataHelper.GetArchitectVersionToStart(ArchitectVersion)?.Version == versionFilter;
 
         if (show && !string.IsNullOrEmpty(userNameFilter))
             show = Account?.Username == userNameFilter;
