@@ -80,7 +80,7 @@ public partial class ArchitectStarterApplication : Application
 
     public static List<ApplicationServer> SortedApplicationServers { get; } = [];
 
-    public RuntimeState RunTimeState { get; private set; } = new();
+    public RuntimeState RunTimeState { get; internal set; } = new();
 
     public List<Account> Accounts => RunTimeState.Accounts;
 
@@ -132,7 +132,7 @@ public partial class ArchitectStarterApplication : Application
         base.OnFrameworkInitializationCompleted();
     }
 
-    private async Task Start(string[] args)
+    internal async Task Start(string[] args)
     {
         Parser parser = new(settings =>
         {
@@ -174,7 +174,7 @@ public partial class ArchitectStarterApplication : Application
     /// Starts the link's favorite, or lets the user pick one among the favorites that match the
     /// link, and starts it with the link's options.
     /// </summary>
-    private async Task RunLink(string link)
+    internal async Task RunLink(string link)
     {
         if (!StartOptionsParser.TryParse(link, out ArchitectStartOptions? options, out string? error))
         {
@@ -257,7 +257,7 @@ public partial class ArchitectStarterApplication : Application
 
     #region State
 
-    private static RuntimeState LoadState()
+    internal static RuntimeState LoadState()
     {
         if (!File.Exists(StateFile))
             return new RuntimeState { MemoryLimit = MaximumMemory, LoggingLevel = LogLevel.Information };
@@ -334,7 +334,7 @@ public partial class ArchitectStarterApplication : Application
         ApplyMetaData(ArchitectStarterMetaDataHelper.Load(MetaDataFile));
     }
 
-    private void ApplyMetaData(ArchitectStarterMetaData metaData)
+    internal void ApplyMetaData(ArchitectStarterMetaData metaData)
     {
         MetaData = metaData;
         SortedArchitectVersions.Clear();
