@@ -94,6 +94,10 @@ internal static class HttpUtils
             // ResponseHeadersRead returns once headers arrive, so Last-Modified can be checked
             // before any body bytes are read.
             using var response = await client.GetAsync(url, HttpCompletionOption.ResponseHeadersRead, cancellationToken);
+            // An error status is a failed download, as in DownloadFileAsync; the destination is
+            // left untouched.
+            if (!response.IsSuccessStatusCode)
+                return new DownloadResult($"Error while downloading file: '{response.StatusCode}'");
             var contentLength = response.Content.Headers.ContentLength;
             modified = response.Content.Headers.LastModified;
 
