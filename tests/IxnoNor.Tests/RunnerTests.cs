@@ -171,7 +171,8 @@ public class RunnerTests
     public async Task Dropped_jnlp_files_become_saved_favorites_with_their_accounts()
     {
         Reset();
-        (MainWindowViewModel vm, _) = ShowMainWindow();
+        (MainWindowViewModel vm, MainWindow window) = ShowMainWindow();
+        Assert.Same(vm.FilesDroppedCommand, window.FilesDropped);
 
         await vm.FilesDroppedCommand.ExecuteAsync([Jnlp("one", "lee", "lee-pw"), Jnlp("two", "mia", null)]);
 
