@@ -31,9 +31,9 @@ public class FavoritesTests
             new Favorite { Name = "Recent", ArchitectVersion = Version("3.6"), LastUsed = DateTime.Now.AddDays(-1) },
             new Favorite { Name = "Default", Default = true, LastUsed = DateTime.Now.AddDays(-5) }
         ]);
-        (MainWindowViewModel vm, _) = ShowMainWindow();
+        (_, MainWindow window) = ShowMainWindow();
 
-        Assert.Equal(["Default", "Recent", "Old", "Gone"], vm.FavoritesCollectionView.Cast<Favorite>().Select(f => f.Name));
+        Assert.Equal(["Default", "Recent", "Old", "Gone"], window.FavoritesGrid.ItemsSource.Cast<Favorite>().Select(f => f.Name));
         Assert.False(state.Favorites.Single(f => f.Name == "Gone").CanStart);
         Assert.True(state.Favorites.Single(f => f.Name == "Old").CanStart);
     }
@@ -68,12 +68,15 @@ public class FavoritesTests
         state.Favorites.AddRange([new Favorite { Name = "A", Uuid = Guid.NewGuid() }, new Favorite { Name = "B", Uuid = Guid.NewGuid(), Default = true }]);
         (MainWindowViewModel vm, MainWindow window) = ShowMainWindow();
 
+        window.FavoritesGrid.ContextMenu!.Open(window.FavoritesGrid);
+        MenuItem delete = window.FavoritesGrid.ContextMenu.Items.OfType<MenuItem>().Single(m => Equals(m.Header, "Delete"));
         vm.SelectedFavorite = vm.Favorites[1];
-        Assert.False(vm.DeleteFavoriteCommand.CanExecute(null));
+        Assert.False(delete.IsEffectivelyEnabled);
         vm.SelectedFavorite = vm.Favorites[0];
-        Assert.True(vm.DeleteFavoriteCommand.CanExecute(null));
+        Assert.True(delete.IsEffectivelyEnabled);
         vm.SetAsDefaultFavoriteCommand.Execute(null);
-        Assert.False(vm.DeleteFavoriteCommand.CanExecute(null));
+        Assert.False(delete.IsEffectivelyEnabled);
+        window.FavoritesGrid.ContextMenu.Close();
         Assert.Equal(["A"], ArchitectStarterApplication.LoadState().Favorites.Where(f => f.Default).Select(f => f.Name));
 
         Task cloning = vm.CloneFavoriteCommand.ExecuteAsync(null);
