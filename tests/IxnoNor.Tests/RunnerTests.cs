@@ -1,4 +1,8 @@
+using Avalonia;
+using Avalonia.Headless;
 using Avalonia.Headless.XUnit;
+using Avalonia.Input;
+using Avalonia.Input.Raw;
 using Solrezo.Tools.ArchitectStarter.MetaData.Models;
 using Solrezo.Tools.ArchitectStarter.Models;
 using Solrezo.Tools.ArchitectStarter.OS;
@@ -44,18 +48,20 @@ public class RunnerTests
     }
 
     [AvaloniaFact]
-    public async Task Favorite_starts_the_downloaded_runtime_with_its_arguments()
+    public async Task Favorite_started_from_the_main_window_runs_the_downloaded_runtime_and_keeps_its_last_use()
     {
         RuntimeState state = Reset();
         Favorite favorite = StoredAccountFavorite(state, "3.8");
         DeleteRecordedArguments();
+        (MainWindowViewModel vm, _) = ShowMainWindow();
 
-        ArchitectRunnerResult result = await ArchitectRunner.Run(favorite.ToInfo(), null);
+        await vm.StartArchitectCommand.ExecuteAsync(favorite);
 
-        Assert.Null(result.Error);
         string jar = Path.Combine(OSConstants.Current.DataDir, "cache", "versions", "3.8.jar");
         Assert.Equal(["-Xmx4096m", "-jar", jar, "-gen", "gen3.8", "-appWebService", "https://acc/appws", "-u", "ivy", "-p", "ivy-secret", "-d"], await RecordedArguments());
         Assert.True(File.Exists(jar));
+        Assert.NotNull(favorite.LastUsed);
+        Assert.Equal(favorite.LastUsed, ArchitectStarterApplication.LoadState().Favorites.Single().LastUsed);
     }
 
     [AvaloniaFact]
@@ -73,6 +79,29 @@ public class RunnerTests
 
         Assert.Null((await running).Error);
         Assert.Equal(["-u", "ivy", "-p", "typed"], (await RecordedArguments()).Skip(7).Take(4));
+    }
+
+    [AvaloniaFact]
+    public async Task Login_saved_for_the_next_login_is_used_by_the_favorite_after_a_restart()
+    {
+        RuntimeState state = Reset();
+        state.Favorites.Add(new Favorite { Uuid = Guid.NewGuid(), Name = "Login", ArchitectVersion = Version("3.6") });
+        DeleteRecordedArguments();
+
+        Task<ArchitectRunnerResult> running = ArchitectRunner.Run(state.Favorites[0].ToInfo(), null);
+        LoginWindow window = await WaitForWindow<LoginWindow>();
+        LoginWindowViewModel login = (LoginWindowViewModel)window.DataContext!;
+        (login.Username, login.Password, login.SaveForNextLogin) = ("kai", "kai-pw", true);
+        Click(window, "Login");
+        Assert.Null((await running).Error);
+        string[] first = await RecordedArguments();
+        Assert.Equal(["-u", "kai", "-p", "kai-pw"], first.TakeLast(4));
+        DeleteRecordedArguments();
+
+        App.RunTimeState = ArchitectStarterApplication.LoadState();
+        Assert.Equal("kai", App.Favorites.Single().Account.Username);
+        Assert.Null((await ArchitectRunner.Run(App.Favorites.Single().ToInfo(), null)).Error);
+        Assert.Equal(first, await RecordedArguments());
     }
 
     [AvaloniaFact]
@@ -129,6 +158,37 @@ public class RunnerTests
         Assert.Equal(["-model", "12", "-revision", "3", "-compareWith", "2", "-readwrite"], (await RecordedArguments()).Skip(12));
     }
 
+    [AvaloniaFact]
+    public async Task Link_without_a_favorite_lists_the_matching_ones_and_starts_the_picked_one()
+    {
+        RuntimeState state = Reset();
+        Favorite favorite = StoredAccountFavorite(state, "3.8");
+        state.Favorites.Add(new Favorite { Uuid = Guid.NewGuid(), Name = "Other", ArchitectVersion = Version("3.8") });
+        DeleteRecordedArguments();
+
+        Task running = App.RunLink("solrezo-architect://acceptance/12?username=ivy");
+        MainWindow window = await WaitForWindow<MainWindow>();
+        Assert.Equal(["Run"], window.FavoritesGrid.ItemsSource.Cast<Favorite>().Select(f => f.Name));
+        await ((MainWindowViewModel)window.DataContext!).StartArchitectCommand.ExecuteAsync(favorite);
+        await running;
+
+        Assert.Equal(["-u", "ivy", "-p", "ivy-secret", "-d", "-model", "12"], (await RecordedArguments()).Skip(7));
+    }
+
+    [AvaloniaFact]
+    public async Task Malformed_link_shows_the_invalid_link_window()
+    {
+        Reset();
+        foreach (string link in new[] { "notalink", "solrezo-architect://prod/99999999999" })
+        {
+            Task running = App.RunLink(link);
+            MessageWindow error = await WaitForWindow<MessageWindow>();
+            Assert.Equal("Invalid link", ((MessageWindowViewModel)error.DataContext!).Title);
+            error.OnOk(null!, null!);
+            await running;
+        }
+    }
+
     [Fact]
     public void Link_parser_reads_scheme_model_revision_and_each_query_key()
     {
@@ -172,11 +232,20 @@ public class RunnerTests
     {
         Reset();
         (MainWindowViewModel vm, MainWindow window) = ShowMainWindow();
-        Assert.Same(vm.FilesDroppedCommand, window.FilesDropped);
+        DataObject files = new();
+        files.Set(DataFormats.Files, new[]
+        {
+            await window.StorageProvider.TryGetFileFromPathAsync(new Uri(Jnlp("one", "lee", "lee-pw"))),
+            await window.StorageProvider.TryGetFileFromPathAsync(new Uri(Jnlp("two", "mia", null)))
+        });
 
-        await vm.FilesDroppedCommand.ExecuteAsync([Jnlp("one", "lee", "lee-pw"), Jnlp("two", "mia", null)]);
+        // Drops hit what is drawn, so the window is drawn first; the empty list shows the buttons.
+        AvaloniaHeadlessPlatform.ForceRenderTimerTick();
+        Point onButton = window.AddFavoriteButton.TranslatePoint(new Point(100, 20), window)!.Value;
+        window.DragDrop(onButton, RawDragEventType.DragEnter, files, DragDropEffects.Copy);
+        window.DragDrop(onButton, RawDragEventType.Drop, files, DragDropEffects.Copy);
 
-        Assert.Equal(2, vm.Favorites.Count);
+        await WaitFor(() => vm.Favorites.Count == 2);
         Favorite one = vm.Favorites[0];
         Assert.Equal(("one", "3.6", "g-one", 3.0, true, "acceptance", "lee", true), (one.Name, one.ArchitectVersion.Name, one.Generator, one.MemoryLimit, one.DebugMode, one.ApplicationServer.Alias, one.Account.Username, one.CanStart));
         Assert.Equal("lee-pw", OSTools.Current.GetPassword(one.Account.Uuid));

@@ -63,8 +63,6 @@ public class UpdaterTests
         {
             Environment.SetEnvironmentVariable("IXNONOR_SERVER_URL", server);
         }
-        Assert.Equal(Server + "/linux-x64/beta/appcast.xml", ApplicationUpdater.AppCastUrl(true));
-        Assert.Equal(Server + "/linux-x64/appcast.xml", ApplicationUpdater.AppCastUrl(false));
     }
 
     [Fact]

@@ -61,7 +61,7 @@ internal static class ArchitectRunner
             username = login.Username;
             password = login.Password;
             if (login.SaveForNextLogin)
-                SaveLogin(username!, password!, login.PasswordMode);
+                SaveLogin(favorite, username!, password!, login.PasswordMode);
         }
 
         List<string> arguments = BuildArguments(favorite, options, architectFile, username, password);
@@ -123,16 +123,20 @@ internal static class ArchitectRunner
     }
 
     /// <summary>
-    /// Keeps the login of the login window: the matching account, or a new one.
+    /// Keeps the login of the login window: the matching account, or a new one, which the started
+    /// favorite then logs in with, as a JNLP import's favorite does.
     /// </summary>
-    private static void SaveLogin(string username, string password, PasswordMode mode)
+    private static void SaveLogin(FavoriteInfo favorite, string username, string password, PasswordMode mode)
     {
         ArchitectStarterApplication app = ArchitectStarterApplication.Current!;
-        if (AccountHelper.Find(username, password, mode) == null)
+        Account account = AccountHelper.Find(username, password, mode) ?? AccountHelper.CreateAccount(username, password, mode);
+        if (app.Favorites.FirstOrDefault(f => f.Uuid == favorite.Uuid) is Favorite started)
         {
-            AccountHelper.CreateAccount(username, password, mode);
-            app.SaveLogins(app.Accounts);
+            started.Account = account;
+            started.AutoLogin = true;
         }
+        // Writes the whole state, the favorites with the accounts.
+        app.SaveLogins(app.Accounts);
     }
 
     /// <summary>

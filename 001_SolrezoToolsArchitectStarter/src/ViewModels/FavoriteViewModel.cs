@@ -23,9 +23,9 @@ namespace Solrezo.Tools.ArchitectStarter.ViewModels
 
         static FavoriteViewModel()
         {
-            // Runs once per process, so the lists are captured on first use of the type; later
-            // changes to the application's sorted lists are not seen here. Outside the designer a
-            // missing list becomes empty rather than null.
+            // Runs once per process, so the lists are captured on first use of the type; the
+            // application refills these same lists, so later changes are seen here. Outside the
+            // designer a missing list becomes empty rather than null.
             architectVersions = ArchitectStarterApplication.SortedArchitectVersions ?? (Design.IsDesignMode ? DesignViewModels.ArchitectVersions : new());
             applicationServers = ArchitectStarterApplication.SortedApplicationServers ?? (Design.IsDesignMode ? DesignViewModels.ApplicationServers : new());
         }

@@ -381,6 +381,7 @@ namespace Solrezo.Tools.ArchitectStarter.ViewModels
                     View.WindowState = WindowState.Minimized;
                     // Refresh so the new LastUsed moves the favorite in the sorted list.
                     FavoritesCollectionView.Refresh();
+                    ArchitectStarterApplication.Current.SaveFavorites(this);
 
                     ArchitectRunnerResult result = await ArchitectRunner.Run(fav.ToInfo(), null);
                     if (!result.Success)
@@ -389,6 +390,8 @@ namespace Solrezo.Tools.ArchitectStarter.ViewModels
                         await ArchitectStarterApplication.HandleError("Error running Architect", result.Error);
                     }
 
+                    // A login saved for the next login gave the favorite its account.
+                    View.UpdateFavoriteButton(fav);
                     View.WindowState = origState;
                 }
 

@@ -117,6 +117,8 @@ public partial class ArchitectStarterApplication : Application
             desktop.ShutdownMode = ShutdownMode.OnExplicitShutdown;
             Dispatcher.UIThread.Post(async () =>
             {
+                // Exit code 1 signals a failed start, as in ArchitectStarterProgram.Main.
+                int exitCode = 0;
                 try
                 {
                     await Start(desktop.Args ?? []);
@@ -124,8 +126,9 @@ public partial class ArchitectStarterApplication : Application
                 catch (Exception e)
                 {
                     Logger.LogError("Unhandled exception while running the Architect Starter", e);
+                    exitCode = 1;
                 }
-                desktop.Shutdown();
+                desktop.Shutdown(exitCode);
             });
         }
 
@@ -176,7 +179,18 @@ public partial class ArchitectStarterApplication : Application
     /// </summary>
     internal async Task RunLink(string link)
     {
-        if (!StartOptionsParser.TryParse(link, out ArchitectStartOptions? options, out string? error))
+        ArchitectStartOptions? options = null;
+        string? error;
+        bool valid;
+        try
+        {
+            valid = StartOptionsParser.TryParse(link, out options, out error);
+        }
+        catch (Exception e) when (e is UriFormatException or OverflowException)
+        {
+            (valid, error) = (false, e.Message);
+        }
+        if (!valid)
         {
             await HandleError("Invalid link", error!);
             return;
