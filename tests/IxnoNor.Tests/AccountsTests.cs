@@ -78,6 +78,12 @@ public class AccountsTests
 
         await EditInAccountWindow(accounts.EditAccountCommand.ExecuteAsync(null), window, a => a.PasswordMode = PasswordMode.AskEveryTime);
         Assert.Null(OSTools.Current.GetPassword(account.Uuid));
+
+        // A password typed with the mode switched to asking every time is not stored either.
+        await EditInAccountWindow(accounts.EditAccountCommand.ExecuteAsync(null), window, a =>
+            (a.PasswordMode, a.Password, a.PasswordRef) = (PasswordMode.Store, "again", "again"));
+        await EditInAccountWindow(accounts.EditAccountCommand.ExecuteAsync(null), window, a => (a.PasswordMode, a.Password) = (PasswordMode.AskEveryTime, "typed"));
+        Assert.Null(OSTools.Current.GetPassword(account.Uuid));
     }
 
     [AvaloniaFact]

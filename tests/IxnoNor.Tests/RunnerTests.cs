@@ -9,6 +9,9 @@ using Solrezo.Tools.ArchitectStarter.OS;
 using Solrezo.Tools.ArchitectStarter.Utils;
 using Solrezo.Tools.ArchitectStarter.ViewModels;
 using Solrezo.Tools.ArchitectStarter.Views;
+using System.Net;
+using System.Net.Sockets;
+using System.Text.RegularExpressions;
 using static IxnoNor.Tests.TestSupport;
 
 namespace IxnoNor.Tests;
@@ -139,6 +142,26 @@ public class RunnerTests
         Version("3.8").DownloadUrl = Server + "/missing.jar";
         Assert.Contains("NotFound", (await ArchitectRunner.Run(favorite.ToInfo(), null)).Error);
 
+        // A download that breaks off part way fails, and is not taken as done by the next start.
+        TcpListener listener = new(IPAddress.Loopback, 0);
+        listener.Start();
+        _ = Task.Run(async () =>
+        {
+            while (true)
+            {
+                using TcpClient client = await listener.AcceptTcpClientAsync();
+                using NetworkStream stream = client.GetStream();
+                using StreamReader request = new(stream);
+                while (!string.IsNullOrEmpty(await request.ReadLineAsync())) { }
+                await stream.WriteAsync("HTTP/1.1 200 OK\r\nContent-Length: 1000\r\nLast-Modified: Mon, 01 Jan 2024 00:00:00 GMT\r\n\r\npartial"u8.ToArray());
+            }
+        });
+        File.Delete(Path.Combine(OSConstants.Current.DataDir, "cache", "versions", "3.8.jar"));
+        Version("3.8").DownloadUrl = $"http://127.0.0.1:{((IPEndPoint)listener.LocalEndpoint).Port}/architect.jar";
+        Assert.StartsWith("Error while installing", (await ArchitectRunner.Run(favorite.ToInfo(), null)).Error);
+        Assert.StartsWith("Error while installing", (await ArchitectRunner.Run(favorite.ToInfo(), null)).Error);
+        listener.Stop();
+
         Version("3.8").DownloadUrl = Server + "/architect.jar";
         Assert.Null((await ArchitectRunner.Run(favorite.ToInfo(), null)).Error);
         File.Delete(Path.Combine(Path.GetDirectoryName(ArgsFile)!, "java"));
@@ -204,10 +227,10 @@ public class RunnerTests
         Assert.Equal((12, null, null, null), (options!.ModelNumber, options.ModelRevision, options.CompareRevision, options.Favorite));
     }
 
-    private static string Jnlp(string name, string user, string? password)
+    private static string Jnlp(string name, string user, string? password, bool compact = false)
     {
         string file = Path.Combine(Directory.CreateTempSubdirectory().FullName, name + ".jnlp");
-        File.WriteAllText(file, $"""
+        string text = $"""
             <jnlp codebase="https://host/architect/3.6/app">
               <resources>
                 <j2se max-heap-size="3072m" />
@@ -223,7 +246,9 @@ public class RunnerTests
                 <argument>-d</argument>
               </application-desc>
             </jnlp>
-            """);
+            """;
+        // Compact: no whitespace between the elements.
+        File.WriteAllText(file, compact ? Regex.Replace(text, @">\s+<", "><") : text);
         return file;
     }
 
@@ -236,7 +261,7 @@ public class RunnerTests
         files.Set(DataFormats.Files, new[]
         {
             await window.StorageProvider.TryGetFileFromPathAsync(new Uri(Jnlp("one", "lee", "lee-pw"))),
-            await window.StorageProvider.TryGetFileFromPathAsync(new Uri(Jnlp("two", "mia", null)))
+            await window.StorageProvider.TryGetFileFromPathAsync(new Uri(Jnlp("two", "mia", null, compact: true)))
         });
 
         // Drops hit what is drawn, so the window is drawn first; the empty list shows the buttons.
@@ -249,7 +274,8 @@ public class RunnerTests
         Favorite one = vm.Favorites[0];
         Assert.Equal(("one", "3.6", "g-one", 3.0, true, "acceptance", "lee", true), (one.Name, one.ArchitectVersion.Name, one.Generator, one.MemoryLimit, one.DebugMode, one.ApplicationServer.Alias, one.Account.Username, one.CanStart));
         Assert.Equal("lee-pw", OSTools.Current.GetPassword(one.Account.Uuid));
-        Assert.Equal(PasswordMode.AskEveryTime, vm.Favorites[1].Account.PasswordMode);
+        Favorite two = vm.Favorites[1];
+        Assert.Equal(("g-two", "acceptance", "mia", PasswordMode.AskEveryTime, true), (two.Generator, two.ApplicationServer.Alias, two.Account?.Username, two.Account?.PasswordMode, two.DebugMode));
         Assert.NotEqual(vm.Favorites[0].Uuid, vm.Favorites[1].Uuid);
         RuntimeState loaded = ArchitectStarterApplication.LoadState();
         Assert.Equal(2, loaded.Favorites.Count);

@@ -88,6 +88,7 @@ internal static class HttpUtils
         FileInfo destinationInfo = new(destination);
         DateTimeOffset? modified = null;
         bool downloaded = false;
+        bool completed = false;
 
         try
         {
@@ -125,6 +126,7 @@ internal static class HttpUtils
                     if (progress == null || !contentLength.HasValue)
                     {
                         await download.CopyToAsync(destStream);
+                        completed = true;
                         return new DownloadResult();
                     }
 
@@ -139,6 +141,7 @@ internal static class HttpUtils
                     //       adjust the size according to your needs. The best method would be to download a not so large file from the server
                     //       (just enough to get some statistics) and then choose an appropriate buffer size.
                     await download.CopyToAsync(destStream, bufferSize: 81920, relativeProgress, cancellationToken);
+                    completed = true;
                     // Reported explicitly because integer truncation in the relative progress can
                     // stop short of 100, e.g. 99.9 percent becomes 99.
                     progress.Report(100);
@@ -154,8 +157,11 @@ internal static class HttpUtils
         }
         finally
         {
-            // If downloaded, set last write time
-            if (modified.HasValue & downloaded)
+            // A download broken off part way leaves no partial file, which would look current;
+            // if downloaded, set last write time
+            if (downloaded && !completed)
+                destinationInfo.Delete();
+            else if (modified.HasValue & downloaded)
                 destinationInfo.LastWriteTime = modified.Value.DateTime;
         }
     }
@@ -197,7 +203,7 @@ internal static class HttpUtils
             // This source is never disposed; its timer stays alive until it fires.
             var cts = new CancellationTokenSource();
             cts.CancelAfter(TimeSpan.FromSeconds(10));
-            await client.GetAsync(url, HttpCompletionOption.ResponseHeadersRead, cts.Token);
+            using var response = await client.GetAsync(url, HttpCompletionOption.ResponseHeadersRead, cts.Token);
             return true;
         }
         catch

@@ -67,7 +67,7 @@ internal class JNLPImporter
                         }
                     }
                     break;
-                case "argument":
+                case "argument" when reader.NodeType == XmlNodeType.Element:
                     // Moves to the argument's text node; the flag's value is taken from the text
                     // of the next argument element.
                     reader.Read();

@@ -21,8 +21,8 @@ internal static class MetaDataHelper
             return ApplicationServer.UseDefaultFromArchitectVersion;
 
         // Unknown aliases, or metadata not loaded yet, yield a dummy that keeps the alias so a
-        // later metadata refresh can still resolve it.
-        return ArchitectStarterApplication.MetaData?.ApplicationServers.FirstOrDefault(mdas => mdas.Alias == alias)
+        // later metadata refresh can still resolve it; a dummy made from a URL keeps the URL.
+        return ArchitectStarterApplication.MetaData?.ApplicationServers.FirstOrDefault(mdas => mdas.Alias == alias || mdas.Url == alias)
             ?? new ApplicationServer
             {
                 Alias = alias,

@@ -5,8 +5,7 @@ namespace Solrezo.Tools.ArchitectStarter.Utils;
 internal class SolrezoVersionComparer : IComparer<SolrezoVersion>
 {
     /// <summary>
-    /// Null on either side compares as equal. Equal versions return 1 in both directions, so the
-    /// result isn't antisymmetric for equal values.
+    /// Null on either side compares as equal, as do versions that are each at least the other.
     /// </summary>
     public int Compare(SolrezoVersion? x, SolrezoVersion? y)
     {
@@ -14,7 +13,7 @@ internal class SolrezoVersionComparer : IComparer<SolrezoVersion>
             return 0;
 
         return x.IsNewerThanOrEquals(y)
-            ? 1
+            ? y.IsNewerThanOrEquals(x) ? 0 : 1
             : -1;
     }
 }

@@ -63,8 +63,8 @@ public partial class AccountsControlViewModel : ViewModelBase
 		// the list".
 		Account account = new();
 		await UpdateAccount(account);
-		// Selected even if the dialog was cancelled, though it is then not in Accounts.
-		SelectedAccount = account;
+		// Selected only when saved; a cancelled dialog leaves the account without a Uuid.
+		if (!Equals(account.Uuid, Guid.Empty)) SelectedAccount = account;
 	}
 
 	[RelayCommand(CanExecute = nameof(EditAccountButtonEnabled))]
@@ -176,9 +176,9 @@ public partial class AccountsControlViewModel : ViewModelBase
 			account.Username = ((AccountViewModel)accountWindow.DataContext!).Username!;
 			account.PasswordMode = ((AccountViewModel)accountWindow.DataContext!).PasswordMode;
 
-			// Any edit of the password field, even retyping the placeholder, writes that value to
-			// the store.
-			if(((AccountViewModel)accountWindow.DataContext!).PasswordChanged)
+			// In Store mode any edit of the password field, even retyping the placeholder, writes
+			// that value to the store; another mode removes any stored password.
+			if(((AccountViewModel)accountWindow.DataContext!).PasswordChanged && account.PasswordMode == PasswordMode.Store)
 			{
 				AccountHelper.StorePassword(account.Uuid, account.Username!, ((AccountViewModel)accountWindow.DataContext!).Password!);
 			}

@@ -371,10 +371,9 @@ namespace Solrezo.Tools.ArchitectStarter.ViewModels
                 }
                 else
                 {
-                    // Stored as UTC, while AddFavorite sets LastUsed to local time; both feed the
-                    // descending LastUsed sort, so fresh favorites and launched ones are ordered
-                    // on different clocks.
-                    fav.LastUsed = DateTime.UtcNow;
+                    // Local time, as AddFavorite and the JNLP import set it, for the descending
+                    // LastUsed sort.
+                    fav.LastUsed = DateTime.Now;
                     WindowState origState = View.WindowState;
                     // Minimized while the tool runs, then put back to its earlier state whether
                     // the run succeeded or failed.

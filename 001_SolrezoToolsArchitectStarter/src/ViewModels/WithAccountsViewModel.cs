@@ -178,7 +178,7 @@ public class WithAccountsViewModel : ViewModelBase {
 			account.PasswordMode = avm.PasswordMode;
 			// A new password is stored under the Uuid; otherwise a mode other than Store removes
 			// any password left from before.
-			if (avm.PasswordChanged) {
+			if (avm.PasswordChanged && account.PasswordMode == PasswordMode.Store) {
 				AccountHelper.StorePassword(account.Uuid, account.Username, avm.Password!);
 			} else if (account.PasswordMode != PasswordMode.Store) {
 				AccountHelper.RemoveStoredPassword(account.Uuid);

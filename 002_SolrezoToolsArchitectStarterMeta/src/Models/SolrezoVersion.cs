@@ -52,6 +52,7 @@ namespace Solrezo.Tools.ArchitectStarter.MetaData.Models
                 else
                 {
                     Minor = int.Parse(parts[1]);
+                    SubType = null;
                 }
 
                 // -1 means absent, and the comparison only uses build numbers above 0.
