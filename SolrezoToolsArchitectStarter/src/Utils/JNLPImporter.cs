@@ -38,9 +38,9 @@ internal class JNLPImporter
             return null;
 
         string? model = null;
-        var codebasesplit = codebase.Split("/", StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
-        if (codebasesplit.Length == 5)
-            model = codebasesplit[3];
+        var codebaseParts = codebase.Split("/", StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
+        if (codebaseParts.Length == 5)
+            model = codebaseParts[3];
         if (model is null)
             return null;
 
@@ -61,9 +61,9 @@ internal class JNLPImporter
                     if (memoryLimitString is not null && memoryLimitString.EndsWith("m"))
                     {
                         if (memoryLimitString.EndsWith("m")) memoryLimitString = memoryLimitString.TrimEnd('m');
-                        if (double.TryParse(memoryLimitString, out var tmpDouble))
+                        if (double.TryParse(memoryLimitString, out var megabytes))
                         {
-                            memoryLimit = tmpDouble / 1024;
+                            memoryLimit = megabytes / 1024;
                         }
                     }
                     break;

@@ -1,7 +1,7 @@
 using Solrezo.Tools.ArchitectStarter.Models;
 using System.Text.RegularExpressions;
 using System.Collections.Specialized;
-using HttpWeb = System.Web.HttpUtility;
+using System.Web;
 
 namespace Solrezo.Tools.ArchitectStarter.Utils;
 
@@ -51,7 +51,7 @@ internal class StartOptionsParser
             ModelRevision = rev
         };
 
-        NameValueCollection qs = HttpWeb.ParseQueryString(uri.Query ?? "");
+        NameValueCollection qs = HttpUtility.ParseQueryString(uri.Query ?? "");
         // Unknown keys are ignored. Readonly and readwrite are set just by their presence,
         // whatever their value.
         foreach (string? key in qs)

@@ -222,13 +222,13 @@ namespace Solrezo.Tools.ArchitectStarter.ViewModels
         /// <returns>New instance of view model to be used for progress window in design mode.</returns>
         private static ProgressWindowViewModel GetProgressWindowViewModel()
         {
-            ProgressWindowViewModel VM = new("Progress");
+            ProgressWindowViewModel viewModel = new("Progress");
 
             // Report is given a fixed value so the progress window previews a partly advanced
             // state rather than an empty one.
-            VM.Report(34);
+            viewModel.Report(34);
 
-            return VM;
+            return viewModel;
         }
 
         /// <summary>
@@ -248,16 +248,16 @@ namespace Solrezo.Tools.ArchitectStarter.ViewModels
         {
             // MemoryLimit is given only as a number, with no unit stated; the preview shows
             // exactly this value.
-            SettingsWindowViewModel VM = new()
+            SettingsWindowViewModel viewModel = new()
             {
                 AutoUpdate = true,
                 BetaChannel = false,
                 LoggingLevel = Microsoft.Extensions.Logging.LogLevel.Information,
                 MemoryLimit = 7,
             };
-            VM.AccountsControlViewModel.Accounts.Add(AccountInUse);
-            VM.AccountsControlViewModel.Accounts.Add(AccountNotInUse);
-            return VM;
+            viewModel.AccountsControlViewModel.Accounts.Add(AccountInUse);
+            viewModel.AccountsControlViewModel.Accounts.Add(AccountNotInUse);
+            return viewModel;
         }
 
         /// <summary>

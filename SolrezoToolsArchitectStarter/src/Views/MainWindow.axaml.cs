@@ -125,7 +125,7 @@ namespace Solrezo.Tools.ArchitectStarter.Views
         /// </summary>
         public static readonly DirectProperty<MainWindow, ICommand> FilesDroppedProperty =
             AvaloniaProperty.RegisterDirect<MainWindow, ICommand>(nameof(FilesDropped), (window => window.FilesDropped),
-                ((button, command) => button.FilesDropped = command));
+                ((window, command) => window.FilesDropped = command));
 
         private ICommand filesDropped;
     }

@@ -13,7 +13,7 @@ public partial class PasswordWindow : SavableValidatedEscapedClosableWindow
 
         // Focus moves to Password on every activation, so returning to the dialog from another
         // window lands in the field again.
-        Activated += (x, y) =>
+        Activated += (sender, args) =>
         {
             Password.Focus();
         };

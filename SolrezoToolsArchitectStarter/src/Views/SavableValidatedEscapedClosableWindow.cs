@@ -62,9 +62,9 @@ namespace Solrezo.Tools.ArchitectStarter.Views
             }
             else
             {
-                foreach (ValidationResult pair in results)
+                foreach (ValidationResult result in results)
                 {
-                    foreach (string member in pair.MemberNames)
+                    foreach (string member in result.MemberNames)
                     {
                         // Raising change for each failing member makes its binding re-read
                         // validation and show the error.

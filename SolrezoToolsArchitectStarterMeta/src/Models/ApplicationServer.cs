@@ -7,7 +7,7 @@ namespace Solrezo.Tools.ArchitectStarter.MetaData.Models
     /// The contract names and namespace are the XML element names, so renaming any of them stops
     /// existing files from loading.
     /// </summary>
-    [DataContract(Name = "applicationserver", Namespace = ArchitectStarterMetaData.N)]
+    [DataContract(Name = "applicationserver", Namespace = ArchitectStarterMetaData.XmlNamespace)]
     public class ApplicationServer : ISuggestDefault
     {
 

@@ -3,14 +3,14 @@ using System.Runtime.Serialization;
 
 namespace Solrezo.Tools.ArchitectStarter.MetaData.Models
 {
-    [DataContract(Name = "architectstartermetadata", Namespace = ArchitectStarterMetaData.N)]
+    [DataContract(Name = "architectstartermetadata", Namespace = ArchitectStarterMetaData.XmlNamespace)]
     public class ArchitectStarterMetaData
     {
         /// <summary>
         /// Every contract in the catalogue uses this XML namespace. Changing it makes files saved
         /// earlier unreadable.
         /// </summary>
-        internal const string N = "https://www.solrezo.com/architectstarter";
+        internal const string XmlNamespace = "https://www.solrezo.com/architectstarter";
 
         [DataMember(Name = "applicationservers", Order = 1)]
         public List<ApplicationServer> ApplicationServers { get; set; }

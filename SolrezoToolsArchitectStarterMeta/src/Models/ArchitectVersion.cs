@@ -3,7 +3,7 @@ using System.Runtime.Serialization;
 
 namespace Solrezo.Tools.ArchitectStarter.MetaData.Models
 {
-    [DataContract(Name = "architectversion", Namespace = ArchitectStarterMetaData.N)]
+    [DataContract(Name = "architectversion", Namespace = ArchitectStarterMetaData.XmlNamespace)]
     public class ArchitectVersion : ISuggestDefault
     {
         private string version;

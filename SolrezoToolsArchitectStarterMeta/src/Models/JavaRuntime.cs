@@ -8,7 +8,7 @@ namespace Solrezo.Tools.ArchitectStarter.MetaData.Models
     /// IsReference writes each runtime once with an id, and later uses become references. This
     /// keeps shared instances shared across a save and load.
     /// </summary>
-    [DataContract(Name = "javaruntime", Namespace = ArchitectStarterMetaData.N, IsReference = true)]
+    [DataContract(Name = "javaruntime", Namespace = ArchitectStarterMetaData.XmlNamespace, IsReference = true)]
     public class JavaRuntime
     {
 

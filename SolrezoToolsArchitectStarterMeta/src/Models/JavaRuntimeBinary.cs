@@ -5,7 +5,7 @@ namespace Solrezo.Tools.ArchitectStarter.MetaData.Models
     /// <summary>
     /// One download per OS and architecture pair.
     /// </summary>
-    [DataContract(Name = "bin", Namespace = ArchitectStarterMetaData.N)]
+    [DataContract(Name = "bin", Namespace = ArchitectStarterMetaData.XmlNamespace)]
     public class JavaRuntimeBinary
     {
         [DataMember(Name = "os", Order = 1)]
