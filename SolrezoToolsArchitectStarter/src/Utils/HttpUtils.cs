@@ -1,5 +1,6 @@
 using Solrezo.Tools.ArchitectStarter.Logging;
 using Solrezo.Tools.ArchitectStarter.OS;
+using Solrezo.Tools.ArchitectStarter.Updater;
 using Solrezo.Tools.ArchitectStarter.Views;
 using System.IO;
 using System.Net;
@@ -25,7 +26,7 @@ internal static class HttpUtils
         // The default user agent is replaced so every request carries the launcher's own name, its
         // version and the platform's appcast directory.
         client.DefaultRequestHeaders.UserAgent.Clear();
-        client.DefaultRequestHeaders.UserAgent.Add(new ProductInfoHeaderValue("IxnoNor",
+        client.DefaultRequestHeaders.UserAgent.Add(new ProductInfoHeaderValue(BuildMetadata.Product,
             ArchitectStarterApplication.ApplicationVersion + "." + OSConstants.Current.AppCastDirectory));
     }
 
@@ -161,7 +162,7 @@ internal static class HttpUtils
             // if downloaded, set last write time
             if (downloaded && !completed)
                 destinationInfo.Delete();
-            else if (modified.HasValue & downloaded)
+            else if (modified.HasValue && downloaded)
                 destinationInfo.LastWriteTime = modified.Value.DateTime;
         }
     }

@@ -60,7 +60,7 @@ internal class JNLPImporter
                     var memoryLimitString = reader.GetAttribute("max-heap-size");
                     if (memoryLimitString is not null && memoryLimitString.EndsWith("m"))
                     {
-                        if (memoryLimitString.EndsWith("m")) memoryLimitString = memoryLimitString.TrimEnd('m');
+                        memoryLimitString = memoryLimitString.TrimEnd('m');
                         if (double.TryParse(memoryLimitString, out var megabytes))
                         {
                             memoryLimit = megabytes / 1024;

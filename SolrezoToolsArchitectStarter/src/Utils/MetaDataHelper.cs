@@ -191,8 +191,7 @@ internal static class MetaDataHelper
             if (architectVersion!.IsDummy)
                 throw new ArgumentOutOfRangeException(nameof(ArchitectVersion), "Cannot start a favorite with a non existing architect version specified");
 
-            if (!architectVersion.IsDummy)
-                result = architectVersion;
+            result = architectVersion;
         }
 
         if (result == null)

@@ -235,16 +235,13 @@ public partial class AccountsControlViewModel : ViewModelBase
 
 		// Favorites using this account, except the one being edited in this window; any left block
 		// deletion.
-		bool notInUse = false;
 		Favorite[] favorites = ArchitectStarterApplication.Current?.Favorites?.Where(f => f.Account is not null && f.Account.Uuid == value.Uuid).ToArray() ?? [];
 		if(View?.DataContext is FavoriteViewModel fvm)
 		{
 			favorites = [.. favorites.Where(f => f.Uuid != fvm.Uuid)];
 		}
 
-		notInUse = !favorites.Any();
-
-		DeleteAccountButtonEnabled = notInUse;
+		DeleteAccountButtonEnabled = !favorites.Any();
 	}
 	#endregion
 }

@@ -140,7 +140,7 @@ namespace Solrezo.Tools.ArchitectStarter.ViewModels
             // so a renamed favorite still resolves.
             UriBuilder ub = new()
             {
-                Scheme = "solrezo-architect",
+                Scheme = StartOptionsParser.Scheme,
                 Host = MetaDataHelper.GetApplicationServerAsString(SelectedFavorite.ApplicationServer),
                 Query = $"favorite={SelectedFavorite.Uuid}"
             };
@@ -244,29 +244,28 @@ namespace Solrezo.Tools.ArchitectStarter.ViewModels
             };
             // The dialog edits this copy, not the favorite itself, so a cancelled dialog leaves
             // the favorite unchanged; values are written back only when ShowDialog returns true.
-            FavoriteViewModel dummy = fvm;
             fvd.DataContext = fvm;
 
             // Populate accounts
-            dummy.AccountsControlViewModel.View = fvd;
-            ArchitectStarterApplication.Current.Accounts.ForEach(a => dummy.AccountsControlViewModel.Accounts.Add(a));
+            fvm.AccountsControlViewModel.View = fvd;
+            ArchitectStarterApplication.Current.Accounts.ForEach(a => fvm.AccountsControlViewModel.Accounts.Add(a));
             // Account is set only after the accounts list is filled, so the chosen account can
             // match an entry already in the list.
-            dummy.Account = favorite.Account;
+            fvm.Account = favorite.Account;
 
             bool save = await fvd.ShowDialog<bool>(View);
             if (save)
             {
-                favorite.Account = dummy.Account;
-                favorite.ApplicationServer = dummy.ApplicationServer;
-                favorite.ArchitectVersion = dummy.ArchitectVersion;
-                favorite.AutoLogin = dummy.AutoLogin;
-                favorite.DebugMode = dummy.DebugMode;
-                favorite.JavaRuntime = dummy.JavaRuntime;
+                favorite.Account = fvm.Account;
+                favorite.ApplicationServer = fvm.ApplicationServer;
+                favorite.ArchitectVersion = fvm.ArchitectVersion;
+                favorite.AutoLogin = fvm.AutoLogin;
+                favorite.DebugMode = fvm.DebugMode;
+                favorite.JavaRuntime = fvm.JavaRuntime;
                 // A cleared memory field comes back as null and is stored as 0.
-                favorite.MemoryLimit = dummy.MemoryLimit.GetValueOrDefault();
-                favorite.Name = dummy.Name;
-                favorite.Generator = dummy.Generator;
+                favorite.MemoryLimit = fvm.MemoryLimit.GetValueOrDefault();
+                favorite.Name = fvm.Name;
+                favorite.Generator = fvm.Generator;
             }
 
             return save;
